@@ -81,12 +81,18 @@ namespace WinPrint2_0
 		/// </summary>
 		private void PrintPageEvent(object sender, PrintPageEventArgs ev)
 		{
-			MessageBox.Show("ev.PageSettings.PrinterSettings.FromPage is:" +ev.PageSettings.PrinterSettings.FromPage.ToString());
-			MessageBox.Show("ev.PageSettings.PrinterSettings.ToPage is:" +ev.PageSettings.PrinterSettings.ToPage.ToString());
-			if(ev.PageSettings.PrinterSettings.PrintRange==PrintRange.SomePages)
-				MessageBox.Show("ev.PageSettings.PrinterSettings.PrintRange is SomePages");
-			else
-				MessageBox.Show("ev.PageSettings.PrinterSettings.PrintRange is not SomePages");
+			PrinterSettings ps=((PrintDocument)sender).PrinterSettings;
+			bool somePages=ps.PrintRange==PrintRange.SomePages;
+			float lineHeight=theFont.GetHeight(ev.Graphics);
+			int linesPerPage=(int)(ev.MarginBounds.Height/lineHeight);
+			string line;
+			for(;somePages&&currPage<ps.FromPage;currPage++)
+				for(int i=0;i<linesPerPage;i++)
+					srToPrint.ReadLine();
+			for(int i=0;i<linesPerPage&&(line=srToPrint.ReadLine())!=null;i++)
+				ev.Graphics.DrawString(line,theFont,Brushes.Black,ev.MarginBounds.Left,ev.MarginBounds.Top+i*lineHeight);
+			currPage++;
+			ev.HasMorePages=srToPrint.Peek()>=0&&!(somePages&&currPage>ps.ToPage);
 		}
 
 	}
