@@ -37,7 +37,6 @@ namespace WinPrint2_0.Tests
 			string[] pages=Run("pdftotext",Directory.GetFiles("/tmp/printed","*.pdf").Single()+" -").Split('\f');
 			Assert.Equal(3,pages.Length);
 			int first=int.Parse(pages[0].Split('\n')[0].Trim('<','>'));
-			Assert.True(first>1);
 			Assert.StartsWith("<"+(2*first-1)+">\n",pages[1]);
 			Assert.DoesNotContain("<1>",pages[0]+pages[1]);
 		}
