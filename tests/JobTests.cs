@@ -11,6 +11,12 @@ namespace WinPrint2_0.Tests
 {
 	public class JobTests
 	{
+		public JobTests()
+		{
+			foreach(string f in Directory.GetFiles("/tmp/printed"))
+				File.Delete(f);
+		}
+
 		private static string MakeFile()
 		{
 			string file=Path.GetTempFileName();
@@ -26,15 +32,18 @@ namespace WinPrint2_0.Tests
 			return output;
 		}
 
+		private static string[] Printed()
+		{
+			while(Run("lpstat","-o")!="")
+				System.Threading.Thread.Sleep(500);
+			return Run("pdftotext",Directory.GetFiles("/tmp/printed","*.pdf").Single()+" -").Split('\f');
+		}
+
 		[Fact]
 		public void PrintPrintsPagesTwoAndThree()
 		{
-			foreach(string f in Directory.GetFiles("/tmp/printed"))
-				File.Delete(f);
 			new TextFilePrinter(MakeFile()).Print();
-			while(Run("lpstat","-o")!="")
-				System.Threading.Thread.Sleep(500);
-			string[] pages=Run("pdftotext",Directory.GetFiles("/tmp/printed","*.pdf").Single()+" -").Split('\f');
+			string[] pages=Printed();
 			Assert.Equal(3,pages.Length);
 			int first=int.Parse(pages[0].Split('\n')[0].Trim('<','>'));
 			Assert.StartsWith("<"+(2*first-1)+">\n",pages[1]);
@@ -52,11 +61,14 @@ namespace WinPrint2_0.Tests
 				PrintPreviewDialog dialog=Application.OpenForms.OfType<PrintPreviewDialog>().Single();
 				dialog.PrintPreviewControl.Refresh();
 				pages=((Array)typeof(PrintPreviewControl).GetField("page_infos",BindingFlags.NonPublic|BindingFlags.Instance).GetValue(dialog.PrintPreviewControl)).Length;
+				dialog.Document.PrintController=new System.Drawing.Printing.StandardPrintController();
+				dialog.Document.Print();
 				dialog.Close();
 			};
 			timer.Start();
 			new TextFilePrinter(MakeFile()).View();
 			Assert.Equal(4,pages);
+			Assert.StartsWith("<1>\n",Printed()[0]);
 		}
 	}
 }

@@ -73,6 +73,7 @@ namespace WinPrint2_0
 			PrintDocument result=new PrintDocument();
 			result.DocumentName=fileName;
 			result.PrintPage+=new PrintPageEventHandler(PrintPageEvent);
+			result.BeginPrint+=delegate{currPage=1;srToPrint.BaseStream.Position=0;srToPrint.DiscardBufferedData();};
 			return result;
 		}
 
