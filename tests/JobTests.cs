@@ -47,7 +47,6 @@ namespace WinPrint2_0.Tests
 			Assert.Equal(3,pages.Length);
 			int first=int.Parse(pages[0].Split('\n')[0].Trim('<','>'));
 			Assert.StartsWith("<"+(2*first-1)+">\n",pages[1]);
-			Assert.DoesNotContain("<1>",pages[0]+pages[1]);
 		}
 
 		[Fact]

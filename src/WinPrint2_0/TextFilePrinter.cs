@@ -73,7 +73,12 @@ namespace WinPrint2_0
 			PrintDocument result=new PrintDocument();
 			result.DocumentName=fileName;
 			result.PrintPage+=new PrintPageEventHandler(PrintPageEvent);
-			result.BeginPrint+=delegate{currPage=1;srToPrint.BaseStream.Position=0;srToPrint.DiscardBufferedData();};
+			result.BeginPrint+=delegate
+			{
+				currPage=1;
+				srToPrint.BaseStream.Position=0;
+				srToPrint.DiscardBufferedData();
+			};
 			return result;
 		}
 
