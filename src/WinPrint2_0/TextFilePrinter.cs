@@ -44,12 +44,11 @@ namespace WinPrint2_0
 				pd.AllowSomePages=true;   
 				pd.AllowPrintToFile=false;
 
-				PrintDocument pdo=pd.Document;
 				PrinterSettings ps=new PrinterSettings();
 				ps.PrintRange=PrintRange.SomePages;
 				ps.FromPage=2;
 				ps.ToPage=3;
-				pdo.PrinterSettings=ps;
+				pd.Document.PrinterSettings=ps;
 				pd.Document.Print();
 			}
 		}
